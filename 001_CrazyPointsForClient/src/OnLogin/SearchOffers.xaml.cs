@@ -1,0 +1,188 @@
+using CrazyPoints_ForClient.Models;
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CrazyPoints_ForClient.OnLogin
+{	
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class SearchOffers : ContentPage
+	{
+        DataSecurityClass SECURITY = new DataSecurityClass();
+        
+        List<CityClass> lcc = new List<CityClass>();
+        /// <summary>
+        /// The constructor loads cities, and that load then fills the offer list for the first
+        /// city; the picker only drives later loads.
+        /// </summary>
+        public SearchOffers ()
+		{
+			InitializeComponent ();
+
+            GetCities();
+
+            // Pull-to-refresh always reloads offers for the first city in the list, not the picked
+            // one.
+            OffersList.RefreshCommand = new Command(() =>
+            {
+                OffersList.ItemsSource = null;
+                GetOffers();
+                // GetOffers is async void and is not awaited, so the spinner stops before the new
+                // offers arrive.
+                OffersList.IsRefreshing = false;
+            });
+        }
+
+        //Get Cities for Picker
+        public async void GetCities()
+        {
+            // Clearing first keeps a repeated call from doubling the picker entries.
+            CityPicker.Items.Clear();
+
+            try
+            {
+
+                var postData = new Dictionary<string, string>
+                {
+                    { "STATE", "MAHARASHTRA"}
+                };
+
+                var client = new HttpClient();
+                var postDataContent = new FormUrlEncodedContent(postData);
+                client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
+                var response = await client.PostAsync("https://rewards-api.example/Business/GetAllCities", postDataContent);
+
+                var content = await response.Content.ReadAsStringAsync();
+
+
+                List<CityClass> list = JsonConvert.DeserializeObject<List<CityClass>>(content);
+                int count = list.Count;
+
+                // lcc and the picker stay index-aligned because both are cleared and filled
+                // together.
+                lcc.Clear();
+
+                for (int i = 0; i < count; i++)
+                {
+                    CityClass l = new CityClass
+                    {
+                        CITY = list[i].CITY.ToString()
+                    };
+
+                    lcc.Add(l);
+
+                    CityPicker.Items.Add(lcc[i].CITY.ToString());
+              
+                }
+
+                // Runs only after the cities arrive, since GetOffers reads lcc[0].
+                GetOffers();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Message", "Internet Issue. Fail to load Cities", "Ok");
+            }
+        }
+
+        //Get Ofers
+        public async void GetOffers()
+        {
+
+            List<OfferClass> lc = new List<OfferClass>();
+
+            try
+            {
+                // Throws on an empty city list because lcc[0] is read without a count check; the
+                // empty catch then leaves the list blank.
+                var postData = new Dictionary<string, string>
+                {
+                    { "CITY", lcc[0].CITY!=null?lcc[0].CITY:"" }
+                };
+
+                HttpClient client = new HttpClient();
+                var postDataContent = new FormUrlEncodedContent(postData);
+                client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
+                var response = await client.PostAsync("https://rewards-api.example/Business/GetAllMerchantsInCities", postDataContent);
+
+                var content = await response.Content.ReadAsStringAsync();
+
+
+                List<OfferClass> list = JsonConvert.DeserializeObject<List<OfferClass>>(content);
+                int count = list.Count;
+
+                lc.Clear();
+
+                for (int i = 0; i < count; i++)
+                {
+                    OfferClass l = new OfferClass();
+                    l.BCAT = list[i].BCAT;
+                    // Name, minimum bill and offer arrive encoded and are decoded per field; BCAT
+                    // is used as received.
+                    l.BNAME = SECURITY.Decr(list[i].BNAME);
+                    l.MBA = SECURITY.Decr(list[i].MBA);
+                    // With an offer of 10 and an amount of 500 this reads "Get Flat 10% off on the
+                    // purchase of Billing Amount: ₹500 and above."
+                    l.OFFER = "Get Flat "+ SECURITY.Decr(list[i].OFFER) + "% off on the purchase of Billing Amount: ₹"+SECURITY.Decr(list[i].MBA) +" and above.\nGet Assured Reward Points on Purchase.";
+
+                    lc.Add(l);
+                }
+                OffersList.ItemsSource = lc;
+
+            }
+            catch (Exception ex)
+            {
+            }
+
+
+        }
+
+        //Work On Picker change
+        private async void CityPicker_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            List<OfferClass> lc = new List<OfferClass>();
+
+            try
+            {
+                // string.Format turns a null SelectedItem into an empty CITY value rather than
+                // throwing.
+                var postData = new Dictionary<string, string>
+                {
+                    { "CITY", string.Format("{0}", CityPicker.SelectedItem) }
+                };
+
+                HttpClient client = new HttpClient();
+                var postDataContent = new FormUrlEncodedContent(postData);
+                client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
+                var response = await client.PostAsync("https://rewards-api.example/Business/GetAllMerchantsInCities", postDataContent);
+
+                var content = await response.Content.ReadAsStringAsync();
+
+
+                List<OfferClass> list = JsonConvert.DeserializeObject<List<OfferClass>>(content);
+                int count = list.Count;
+
+                lc.Clear();
+
+                for (int i = 0; i < count; i++)
+                {
+                    OfferClass l = new OfferClass();
+                    l.BCAT = list[i].BCAT;
+                    l.BNAME = SECURITY.Decr(list[i].BNAME);
+                    l.MBA = SECURITY.Decr(list[i].MBA);
+                    l.OFFER = "Get Flat " + SECURITY.Decr(list[i].OFFER) + "% off on the purchase of Billing Amount: ₹" + SECURITY.Decr(list[i].MBA) + " and above.\nGet Assured Reward Points on Purchase.";
+
+                    lc.Add(l);
+                }
+                // Replacing ItemsSource with a new list redraws all rows; a plain List raises no
+                // change events.
+                OffersList.ItemsSource = lc;
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+    }
+}
