@@ -7,6 +7,12 @@ namespace CrazyPoints_ForClient
 {
     public partial class App : Application
     {
+        /// <summary>Path of the SQLite file that caches the signed-in member.</summary>
+        public static string DBLocation { get; set; } = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "CrazyPoints.db3");
+
+        /// <summary>Base URL of the backend; the environment variable SERVER_URL overrides it.</summary>
+        public static string ServerUrl { get; set; } = System.Environment.GetEnvironmentVariable("SERVER_URL") ?? "https://rewards.example/";
+
         public App()
         {
             InitializeComponent();

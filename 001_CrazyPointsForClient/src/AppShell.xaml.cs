@@ -1,5 +1,4 @@
 using CrazyPoints_ForClient.OnLogin;
-using CrazyPoints_ForClient.Within;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -13,9 +12,9 @@ namespace CrazyPoints_ForClient
             InitializeComponent();
             // Route names are the strings used in Shell navigation; renaming one here breaks any
             // navigation call using the old name.
-            Routing.RegisterRoute("Login", typeof(Login));
-            Routing.RegisterRoute("SignIn", typeof(SignIn));
-            Routing.RegisterRoute("Dashboard", typeof(Dashboard));
+            Routing.RegisterRoute("Login", typeof(MainPage));
+            Routing.RegisterRoute("SignIn", typeof(MainPage));
+            Routing.RegisterRoute("Dashboard", typeof(HomePage));
 
         }
     }

@@ -37,7 +37,7 @@ namespace CrazyPoints_ForClient
                     var HTTP_Contents = new FormUrlEncodedContent(User);
                     http_client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
                     // The ID is sent form-encoded under the key "UID".
-                    var HTTP_Result = await http_client.PostAsync("https://rewards.example/Client/ClientForgotLoginPassword", HTTP_Contents); 
+                    var HTTP_Result = await http_client.PostAsync(App.ServerUrl + "Client/ClientForgotLoginPassword", HTTP_Contents); 
                     var HTTP_Output = await HTTP_Result.Content.ReadAsStringAsync();
                     var retrieve_otp = JsonConvert.DeserializeObject<Dictionary<string, object>>(HTTP_Output);
                     // The reply must be a JSON object with a "STATUS" key. A missing key or a

@@ -84,7 +84,7 @@ namespace CrazyPoints_ForClient
                 var client = new System.Net.Http.HttpClient();
                 var formData = new System.Net.Http.FormUrlEncodedContent(formContent);
                 client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
-                var response = await client.PostAsync("https://loyalty-api.example/Client/ClientLogin", formData);
+                var response = await client.PostAsync(App.ServerUrl + "Client/ClientLogin", formData);
                 var content = await response.Content.ReadAsStringAsync();
 
                 //converting JSON to Datas/variables

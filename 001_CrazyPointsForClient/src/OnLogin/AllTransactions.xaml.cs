@@ -52,7 +52,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 var httpClient = new System.Net.Http.HttpClient();
                 var formContent = new System.Net.Http.FormUrlEncodedContent(keyValues);
                 httpClient.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
-                var GetEmployee = JsonConvert.DeserializeObject<List<MyTransactionsClass>>(await (await httpClient.PostAsync("https://service.example/Client/GetClientTransaction", formContent)).Content.ReadAsStringAsync());
+                var GetEmployee = JsonConvert.DeserializeObject<List<MyTransactionsClass>>(await (await httpClient.PostAsync(App.ServerUrl + "Client/GetClientTransaction", formContent)).Content.ReadAsStringAsync());
                 int count = GetEmployee.Count;
                 myTransactionsClasses.Clear();
                 for (int i = 0; i < count; i++)

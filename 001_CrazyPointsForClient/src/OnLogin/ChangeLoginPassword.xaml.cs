@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using SQLite;
-using CrazyPoints_ForClient.Within;
 
 namespace CrazyPoints_ForClient.OnLogin
 {
@@ -44,7 +43,7 @@ namespace CrazyPoints_ForClient.OnLogin
 						FormUrlEncodedContent signContent = new FormUrlEncodedContent(keyValues);
 						client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
 
-						var result = await client.PostAsync("https://service.example/Client/ChangeLoginPassword", signContent);
+						var result = await client.PostAsync(App.ServerUrl + "Client/ChangeLoginPassword", signContent);
 						var json = await result.Content.ReadAsStringAsync();
 						var data = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
 						// The reply must hold a STATUS key; otherwise the lookup throws and the

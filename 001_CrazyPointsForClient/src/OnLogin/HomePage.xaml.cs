@@ -124,7 +124,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 var content = new FormUrlEncodedContent(json);
 
                 httpClient.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
-                var response = await httpClient.PostAsync("https://points-service.example/Client/ClientLogin", content);
+                var response = await httpClient.PostAsync(App.ServerUrl + "Client/ClientLogin", content);
 
                 var responseString = await response.Content.ReadAsStringAsync();
 
@@ -185,7 +185,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 var content = new FormUrlEncodedContent(json);
 
                 httpClient.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
-                var response = await httpClient.PostAsync("https://points-service.example/Client/GetMyPoints", content);
+                var response = await httpClient.PostAsync(App.ServerUrl + "Client/GetMyPoints", content);
 
                 var responseString = await response.Content.ReadAsStringAsync();
 

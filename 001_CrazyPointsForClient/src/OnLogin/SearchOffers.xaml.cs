@@ -53,7 +53,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 var client = new HttpClient();
                 var postDataContent = new FormUrlEncodedContent(postData);
                 client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
-                var response = await client.PostAsync("https://rewards-api.example/Business/GetAllCities", postDataContent);
+                var response = await client.PostAsync(App.ServerUrl + "Business/GetAllCities", postDataContent);
 
                 var content = await response.Content.ReadAsStringAsync();
 
@@ -105,7 +105,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 HttpClient client = new HttpClient();
                 var postDataContent = new FormUrlEncodedContent(postData);
                 client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
-                var response = await client.PostAsync("https://rewards-api.example/Business/GetAllMerchantsInCities", postDataContent);
+                var response = await client.PostAsync(App.ServerUrl + "Business/GetAllMerchantsInCities", postDataContent);
 
                 var content = await response.Content.ReadAsStringAsync();
 
@@ -156,7 +156,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 HttpClient client = new HttpClient();
                 var postDataContent = new FormUrlEncodedContent(postData);
                 client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
-                var response = await client.PostAsync("https://rewards-api.example/Business/GetAllMerchantsInCities", postDataContent);
+                var response = await client.PostAsync(App.ServerUrl + "Business/GetAllMerchantsInCities", postDataContent);
 
                 var content = await response.Content.ReadAsStringAsync();
 
