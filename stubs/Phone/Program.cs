@@ -10,6 +10,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ZXing.Net.Mobile.Forms;
 
+// Android gives every app its personal folder, where the app keeps its SQLite file.
+Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
 Type launcher = Assembly.Load("CrazyPoints_ForClient.Droid").GetTypes()
     .First(type => type.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
 var activity = System.Activator.CreateInstance(launcher);
@@ -87,7 +89,7 @@ static void Print(Element parent, Dictionary<object, string> names)
                 Console.WriteLine($"  QR {name}{barcode.BarcodeValue}");
                 break;
             case ListView list:
-                Console.WriteLine($"  List {name}");
+                Console.WriteLine($"  List {name.TrimEnd(':', ' ')}");
                 foreach (object item in list.ItemsSource ?? Array.Empty<object>())
                 {
                     var row = ((ViewCell)list.ItemTemplate.CreateContent()).View;

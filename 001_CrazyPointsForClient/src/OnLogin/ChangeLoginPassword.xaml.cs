@@ -50,8 +50,8 @@ namespace CrazyPoints_ForClient.OnLogin
 						// page stays open.
 						await DisplayAlert("Message", data["STATUS"].ToString()??"", "Ok");
 
-						// Closing assumes this page was pushed modally.
-						await Navigation.PopModalAsync();
+						// HomePage pushed this page, so it closes by popping it.
+						await Navigation.PopAsync();
 					}
 					catch (Exception)
 					{

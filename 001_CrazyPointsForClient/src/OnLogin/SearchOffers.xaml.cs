@@ -24,8 +24,8 @@ namespace CrazyPoints_ForClient.OnLogin
 
             GetCities();
 
-            // Pull-to-refresh always reloads offers for the first city in the list, not the picked
-            // one.
+            // Pull-to-refresh reloads the offers of the picked city, or of the first while none is
+            // picked.
             OffersList.RefreshCommand = new Command(() =>
             {
                 OffersList.ItemsSource = null;
@@ -78,7 +78,7 @@ namespace CrazyPoints_ForClient.OnLogin
               
                 }
 
-                // Runs only after the cities arrive, since GetOffers reads lcc[0].
+                // Runs only after the cities arrive, since GetOffers reads lcc.
                 GetOffers();
             }
             catch (Exception ex)
@@ -95,11 +95,12 @@ namespace CrazyPoints_ForClient.OnLogin
 
             try
             {
-                // Throws on an empty city list because lcc[0] is read without a count check; the
+                // Throws on an empty city list because lcc is read without a count check; the
                 // empty catch then leaves the list blank.
+                int city = CityPicker.SelectedIndex < 0 ? 0 : CityPicker.SelectedIndex;
                 var postData = new Dictionary<string, string>
                 {
-                    { "CITY", lcc[0].CITY!=null?lcc[0].CITY:"" }
+                    { "CITY", lcc[city].CITY!=null?lcc[city].CITY:"" }
                 };
 
                 HttpClient client = new HttpClient();
