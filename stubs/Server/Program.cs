@@ -2,6 +2,7 @@
 // changed through the app are kept for the server's lifetime only.
 using System.Text.Json;
 using CrazyPoints_ForClient;
+using CrazyPoints_ForClient.Models;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://127.0.0.1:5080");
@@ -100,18 +101,7 @@ class Member
     public string POINTS { get; set; }
     public string BM { get; set; }
     public string BD { get; set; }
-    public List<Transaction> TRANSACTIONS { get; set; }
-}
-
-class Transaction
-{
-    public string BNAME { get; set; }
-    public string FBA { get; set; }
-    public string BNO { get; set; }
-    public string AMT { get; set; }
-    public string PR { get; set; }
-    public string PC { get; set; }
-    public string TDATE { get; set; }
+    public List<MyTransactionsClass> TRANSACTIONS { get; set; }
 }
 
 class City
