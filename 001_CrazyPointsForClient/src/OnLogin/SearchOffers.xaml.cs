@@ -78,7 +78,7 @@ namespace CrazyPoints_ForClient.OnLogin
               
                 }
 
-                // Runs only after the cities arrive, since GetOffers reads lcc.
+                // Runs only after the cities arrive, since GetOffers reads lcc[0].
                 GetOffers();
             }
             catch (Exception ex)
@@ -95,7 +95,7 @@ namespace CrazyPoints_ForClient.OnLogin
 
             try
             {
-                // Throws on an empty city list because lcc is read without a count check; the
+                // Throws on an empty city list because lcc[0] is read without a count check; the
                 // empty catch then leaves the list blank.
                 int city = CityPicker.SelectedIndex < 0 ? 0 : CityPicker.SelectedIndex;
                 var postData = new Dictionary<string, string>
