@@ -91,30 +91,21 @@ class Data
     public List<Merchant> Merchants { get; set; }
 }
 
-class Member
+class Member : CLoginClass
 {
-    public string CID { get; set; }
     public string UID { get; set; }
     public string PASSWORD { get; set; }
-    public string CNAME { get; set; }
-    public string TID { get; set; }
-    public string POINTS { get; set; }
     public string BM { get; set; }
     public string BD { get; set; }
     public List<MyTransactionsClass> TRANSACTIONS { get; set; }
 }
 
-class City
+class City : CityClass
 {
-    public string CITY { get; set; }
     public string STATE { get; set; }
 }
 
-class Merchant
+class Merchant : OfferClass
 {
     public string CITY { get; set; }
-    public string BCAT { get; set; }
-    public string BNAME { get; set; }
-    public string OFFER { get; set; }
-    public string MBA { get; set; }
 }
