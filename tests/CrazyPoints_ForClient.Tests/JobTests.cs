@@ -156,10 +156,11 @@ namespace CrazyPoints_ForClient.Tests
         }
 
         [Fact]
-        public void ChangePassword_EmptyMismatchShortAndWrongCurrentPasswordAreRefused()
+        public void ChangePassword_EmptyMismatchShortAndWrongCurrentPasswordAreRefused_AFailedRequestIsShown()
         {
             const string Rule = "[Alert] Alert: New Password and Confirm Password Must be Same and Password Length Must Be Greater Than 3 Charactor [Ok]";
-            string output = phone.Run(Phone.NewHome(), LogIn, "tap SettingsImage", "tap UpdateLoginPassword_Button",
+            string home = Phone.NewHome();
+            string output = phone.Run(home, LogIn, "tap SettingsImage", "tap UpdateLoginPassword_Button",
                 "type CurrentPassword_Entry asha123", "type NewPass_Entry abcd", "type ConfPass_Entry abce", "tap UpdateLoginPassword_Button",
                 "type NewPass_Entry abc", "type ConfPass_Entry abc", "tap UpdateLoginPassword_Button",
                 "type CurrentPassword_Entry wrong", "type NewPass_Entry abcd", "type ConfPass_Entry abcd", "tap UpdateLoginPassword_Button");
@@ -168,6 +169,9 @@ namespace CrazyPoints_ForClient.Tests
             Assert.Equal(2, output.Split(Rule).Length - 1);
             Assert.Contains("[Alert] Message: Current Password is Wrong [Ok]", output);
             Assert.DoesNotContain("Successfully", output);
+
+            output = phone.RunOffline(home, "tap SettingsImage", "type CurrentPassword_Entry asha123", "type NewPass_Entry abcd", "type ConfPass_Entry abcd", "tap UpdateLoginPassword_Button");
+            Assert.Contains("[Alert] Message: Internet Issue. Fail to Change Password [Ok]\n== ChangeLoginPassword", output);
         }
 
         [Fact]

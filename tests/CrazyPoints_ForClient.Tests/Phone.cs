@@ -24,11 +24,8 @@ namespace CrazyPoints_ForClient.Tests
 
         public Phone()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            ServerUrl = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
-            listener.Stop();
-            server = Start("stubs/Server", "Server.dll", "--urls " + ServerUrl.TrimEnd('/'));
+            ServerUrl = FreeUrl();
+            server = Start("stubs/Server", "Server.dll", "--urls " + ServerUrl.TrimEnd('/'), ServerUrl);
             using var client = new HttpClient();
             for (var waited = Stopwatch.StartNew(); ; Thread.Sleep(200))
             {
@@ -43,14 +40,28 @@ namespace CrazyPoints_ForClient.Tests
             }
         }
 
+        static string FreeUrl()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
+            listener.Stop();
+            return url;
+        }
+
         public static string NewHome() => Directory.CreateTempSubdirectory("phone").FullName;
 
         public static string Database(string home) => Path.Combine(home, "Documents", "CrazyPoints.db3");
 
         /// <summary>Starts the app in the given home, types the lines and returns all it printed.</summary>
-        public string Run(string home, params string[] lines)
+        public string Run(string home, params string[] lines) => Run(ServerUrl, home, lines);
+
+        /// <summary>As Run, with no server at the app's URL.</summary>
+        public string RunOffline(string home, params string[] lines) => Run(FreeUrl(), home, lines);
+
+        string Run(string serverUrl, string home, string[] lines)
         {
-            using var phone = Start("stubs/Phone", "Phone.dll", "", home);
+            using var phone = Start("stubs/Phone", "Phone.dll", "", serverUrl, home);
             phone.StandardInput.Write(string.Join("\n", lines) + "\n");
             phone.StandardInput.Close();
             var output = phone.StandardOutput.ReadToEndAsync();
@@ -64,7 +75,7 @@ namespace CrazyPoints_ForClient.Tests
         /// <summary>What the last screen shows.</summary>
         public static string Screen(string output) => output.Substring(output.LastIndexOf("== ", StringComparison.Ordinal));
 
-        Process Start(string project, string dll, string arguments, string home = null)
+        Process Start(string project, string dll, string arguments, string serverUrl, string home = null)
         {
             var start = new ProcessStartInfo("dotnet", $"{Path.Combine(Root, project, Output, dll)} {arguments}")
             {
@@ -72,7 +83,7 @@ namespace CrazyPoints_ForClient.Tests
                 RedirectStandardOutput = home != null,
                 WorkingDirectory = home ?? Path.GetTempPath(),
             };
-            start.Environment["SERVER_URL"] = ServerUrl;
+            start.Environment["SERVER_URL"] = serverUrl;
             start.Environment["Logging__LogLevel__Default"] = "Warning";
             if (home != null)
                 start.Environment["HOME"] = home;

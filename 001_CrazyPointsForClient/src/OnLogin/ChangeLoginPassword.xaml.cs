@@ -30,7 +30,7 @@ namespace CrazyPoints_ForClient.OnLogin
 						SQLiteConnection connection1 = new SQLiteConnection(App.DBLocation, true);
 						connection1.CreateTable<CLoginClass>();
 						// Only the first stored row's CID is sent; an empty table throws here and
-						// the catch silently swallows it, so no message is shown.
+						// the catch shows the failure.
 						List<CLoginClass> CID = connection1.Query<CLoginClass>("SELECT CID FROM CLoginClass");
 						connection1.Close();
 						Dictionary<string, string> keyValues = new Dictionary<string, string>
@@ -55,7 +55,7 @@ namespace CrazyPoints_ForClient.OnLogin
 					}
 					catch (Exception)
 					{
-
+						await DisplayAlert("Message", "Internet Issue. Fail to Change Password", "Ok");
 					}
 				}
 				else
