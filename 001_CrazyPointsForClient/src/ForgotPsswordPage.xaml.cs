@@ -40,14 +40,14 @@ namespace CrazyPoints_ForClient
                     var HTTP_Result = await http_client.PostAsync(App.ServerUrl + "Client/ClientForgotLoginPassword", HTTP_Contents); 
                     var HTTP_Output = await HTTP_Result.Content.ReadAsStringAsync();
                     var retrieve_otp = JsonConvert.DeserializeObject<Dictionary<string, object>>(HTTP_Output);
-                    // The reply must be a JSON object with a "STATUS" key. A missing key or a
-                    // non-JSON body throws, and the empty catch drops the error, so no alert
-                    // appears.
+                    // The reply must be a JSON object with a "STATUS" key. A missing key, a
+                    // non-JSON body or a network failure throws, and the catch shows the failure.
                     string status = retrieve_otp["STATUS"].ToString();
                     await DisplayAlert("Alert", status, "Ok");
                 }
                 catch (Exception)
                 {
+                    await DisplayAlert("Message", "Internet Issue. Fail to Recover Password", "Ok");
                 }
             }
             else

@@ -41,7 +41,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 con.Close();
 
                 // An empty table makes index 0 throw. The catch below then leaves the XAML
-                // placeholder QR value and points text on screen.
+                // placeholder QR value and points text on screen, and says so.
                 QRCode.BarcodeValue = security.Decr(GetConpilationList[0].TID);
 
                 QRLabel.Text = security.Decr(GetConpilationList[0].TID);
@@ -54,6 +54,7 @@ namespace CrazyPoints_ForClient.OnLogin
             }
             catch (Exception)
             {
+                DisplayAlert("Message", "Fail to load Card Details", "Ok");
             }
         }
 
@@ -132,9 +133,9 @@ namespace CrazyPoints_ForClient.OnLogin
 
                 // A missing TID or POINTS key makes the indexer throw. The catch then leaves the
                 // screen and the cache unchanged.
-                QRCode.BarcodeValue = dictionary["TID"].ToString();
+                QRCode.BarcodeValue = security.Decr(dictionary["TID"].ToString());
 
-                QRLabel.Text = dictionary["TID"].ToString();
+                QRLabel.Text = security.Decr(dictionary["TID"].ToString());
 
 
                 //Save to Database
@@ -149,6 +150,7 @@ namespace CrazyPoints_ForClient.OnLogin
             }
             catch (Exception)
             {
+                await DisplayAlert("Message", "Internet Issue. Fail to load Points", "Ok");
             }
         }
 
@@ -210,6 +212,7 @@ namespace CrazyPoints_ForClient.OnLogin
             }
             catch (Exception)
             {
+                await DisplayAlert("Message", "Internet Issue. Fail to load Points", "Ok");
             }
         }
     }

@@ -96,7 +96,7 @@ namespace CrazyPoints_ForClient.OnLogin
             try
             {
                 // Throws on an empty city list because lcc[0] is read without a count check; the
-                // empty catch then leaves the list blank.
+                // catch then shows the failure.
                 int city = CityPicker.SelectedIndex < 0 ? 0 : CityPicker.SelectedIndex;
                 var postData = new Dictionary<string, string>
                 {
@@ -135,6 +135,7 @@ namespace CrazyPoints_ForClient.OnLogin
             }
             catch (Exception ex)
             {
+                await DisplayAlert("Message", "Internet Issue. Fail to load Offers", "Ok");
             }
 
 
@@ -183,6 +184,7 @@ namespace CrazyPoints_ForClient.OnLogin
             }
             catch (Exception ex)
             {
+                await DisplayAlert("Message", "Internet Issue. Fail to load Offers", "Ok");
             }
         }
     }
