@@ -38,13 +38,13 @@ namespace CrazyPoints_ForClient
                 conn.CreateTable<CLoginClass>();
 
                 //query afterwards
-                var lqdata = conn.Query<CLoginClass>("SELECT CID, CNAME, POINTS, TID FROM CLoginClass");
+                var cachedLogins = conn.Query<CLoginClass>("SELECT CID, CNAME, POINTS, TID FROM CLoginClass");
                 conn.Close();
 
                 // Reading row 0 throws when the table is empty, and the empty catch below then
                 // keeps the user on this page; that throw is what tells a first visit from a
                 // returning member.
-                string logID = lqdata[0].TID;
+                string logID = cachedLogins[0].TID;
 
                 //go to Homepage
                 Navigation.PushAsync(new OnLogin.HomePage());

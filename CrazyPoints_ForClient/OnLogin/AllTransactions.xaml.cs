@@ -40,10 +40,10 @@ namespace CrazyPoints_ForClient.OnLogin
             {
                 var dbConnection = new SQLiteConnection(App.DBLocation);
                 dbConnection.CreateTable<CLoginClass>();
-                var fetchinfo = dbConnection.Query<CLoginClass>("SELECT CID, CNAME, POINTS, TID FROM CLoginClass");
+                var cachedLogins = dbConnection.Query<CLoginClass>("SELECT CID, CNAME, POINTS, TID FROM CLoginClass");
                 // This reads the first cached login row; an empty table throws here and ends in
                 // the failure alert.
-                string CID = fetchinfo[0].CID;
+                string CID = cachedLogins[0].CID;
                 dbConnection.Close();
                 var keyValues = new Dictionary<string, string>
             {
@@ -52,23 +52,23 @@ namespace CrazyPoints_ForClient.OnLogin
                 var httpClient = new System.Net.Http.HttpClient();
                 var formContent = new System.Net.Http.FormUrlEncodedContent(keyValues);
                 httpClient.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (compatible; AcmeInc/1.0)");
-                var GetEmployee = JsonConvert.DeserializeObject<List<MyTransactionsClass>>(await (await httpClient.PostAsync(App.ServerUrl + "Client/GetClientTransaction", formContent)).Content.ReadAsStringAsync());
-                int count = GetEmployee.Count;
+                var transactions = JsonConvert.DeserializeObject<List<MyTransactionsClass>>(await (await httpClient.PostAsync(App.ServerUrl + "Client/GetClientTransaction", formContent)).Content.ReadAsStringAsync());
+                int count = transactions.Count;
                 myTransactionsClasses.Clear();
                 for (int i = 0; i < count; i++)
                 {
                     // Every server field except TDATE comes back encoded and is decoded before
                     // display; a null field throws and aborts the whole list.
-                    string bname = security.Decr(GetEmployee[i].BNAME.ToString());
+                    string bname = security.Decr(transactions[i].BNAME.ToString());
                     MyTransactionsClass myTransactions = new MyTransactionsClass
                     {
                         BNAME = bname,
-                        FBA = "₹" + security.Decr(GetEmployee[i].FBA.ToString()),
-                        BNO = "B.No.: " + security.Decr(GetEmployee[i].BNO.ToString()),
-                        AMT = "B.Amt.: ₹" + security.Decr(GetEmployee[i].AMT.ToString()),
-                        PR = "Discount: ₹" + security.Decr(GetEmployee[i].PR.ToString()),
-                        PC = "PE (+" + security.Decr(GetEmployee[i].PC.ToString()) + ")",
-                        TDATE = GetEmployee[i].TDATE.ToString(),
+                        FBA = "₹" + security.Decr(transactions[i].FBA.ToString()),
+                        BNO = "B.No.: " + security.Decr(transactions[i].BNO.ToString()),
+                        AMT = "B.Amt.: ₹" + security.Decr(transactions[i].AMT.ToString()),
+                        PR = "Discount: ₹" + security.Decr(transactions[i].PR.ToString()),
+                        PC = "PE (+" + security.Decr(transactions[i].PC.ToString()) + ")",
+                        TDATE = transactions[i].TDATE.ToString(),
                     };
                     myTransactionsClasses.Add(myTransactions);
                 }

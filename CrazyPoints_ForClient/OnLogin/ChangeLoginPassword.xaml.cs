@@ -27,15 +27,15 @@ namespace CrazyPoints_ForClient.OnLogin
 				{
 					try
 					{
-						SQLiteConnection connection1 = new SQLiteConnection(App.DBLocation, true);
-						connection1.CreateTable<CLoginClass>();
+						SQLiteConnection connection = new SQLiteConnection(App.DBLocation, true);
+						connection.CreateTable<CLoginClass>();
 						// Only the first stored row's CID is sent; an empty table throws here and
 						// the catch shows the failure.
-						List<CLoginClass> CID = connection1.Query<CLoginClass>("SELECT CID FROM CLoginClass");
-						connection1.Close();
+						List<CLoginClass> cachedLogins = connection.Query<CLoginClass>("SELECT CID FROM CLoginClass");
+						connection.Close();
 						Dictionary<string, string> keyValues = new Dictionary<string, string>
 							{
-								{"CID", CID[0].CID??""},
+								{"CID", cachedLogins[0].CID??""},
 								{"LPASS", security.Encr(CurrentPassword_Entry.Text)??""},
 								{"NLPASS", security.Encr(ConfPass_Entry.Text)??""},
 							};

@@ -37,18 +37,18 @@ namespace CrazyPoints_ForClient.OnLogin
                 // empty list instead of failing on a missing table.
                 con.CreateTable<CLoginClass>();
 
-                List<CLoginClass> GetConpilationList = con.Query<CLoginClass>("SELECT CID, CNAME, POINTS, TID FROM CLoginClass");
+                List<CLoginClass> cachedLogins = con.Query<CLoginClass>("SELECT CID, CNAME, POINTS, TID FROM CLoginClass");
                 con.Close();
 
                 // An empty table makes index 0 throw. The catch below then leaves the XAML
                 // placeholder QR value and points text on screen, and says so.
-                QRCode.BarcodeValue = security.Decr(GetConpilationList[0].TID);
+                QRCode.BarcodeValue = security.Decr(cachedLogins[0].TID);
 
-                QRLabel.Text = security.Decr(GetConpilationList[0].TID);
+                QRLabel.Text = security.Decr(cachedLogins[0].TID);
 
-                UnameLabel.Text = security.Decr(GetConpilationList[0].CNAME);
+                UnameLabel.Text = security.Decr(cachedLogins[0].CNAME);
 
-                GetPointsButton.Text = "- You Have Total " + security.Decr(GetConpilationList[0].POINTS) + " CP -";
+                GetPointsButton.Text = "- You Have Total " + security.Decr(cachedLogins[0].POINTS) + " CP -";
 
 
             }
@@ -112,13 +112,13 @@ namespace CrazyPoints_ForClient.OnLogin
                 con.CreateTable<CLoginClass>();
 
                 // Only CID is read, since it is the only value the request needs.
-                List<CLoginClass> GetConpilationList = con.Query<CLoginClass>("SELECT CID FROM CLoginClass");
+                List<CLoginClass> cachedLogins = con.Query<CLoginClass>("SELECT CID FROM CLoginClass");
 
                 con.Close();
 
                 var json = new Dictionary<string, string>
                     {
-                        { "CID", GetConpilationList[0].CID == null ? "" : GetConpilationList[0].CID }
+                        { "CID", cachedLogins[0].CID == null ? "" : cachedLogins[0].CID }
                     };
 
                 var httpClient = new HttpClient();
@@ -174,13 +174,13 @@ namespace CrazyPoints_ForClient.OnLogin
                 SQLite.SQLiteConnection con = new SQLite.SQLiteConnection(App.DBLocation);
                 con.CreateTable<CLoginClass>();
 
-                List<CLoginClass> GetConpilationList = con.Query<CLoginClass>("SELECT CID FROM CLoginClass");
+                List<CLoginClass> cachedLogins = con.Query<CLoginClass>("SELECT CID FROM CLoginClass");
 
                 con.Close();
 
                 var json = new Dictionary<string, string>
                     {
-                        { "CID", GetConpilationList[0].CID == null ? "" : GetConpilationList[0].CID }
+                        { "CID", cachedLogins[0].CID == null ? "" : cachedLogins[0].CID }
                     };
 
                 var httpClient = new HttpClient();

@@ -11,9 +11,9 @@ namespace CrazyPoints_ForClient.OnLogin
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SearchOffers : ContentPage
 	{
-        DataSecurityClass SECURITY = new DataSecurityClass();
+        DataSecurityClass security = new DataSecurityClass();
         
-        List<CityClass> lcc = new List<CityClass>();
+        List<CityClass> cities = new List<CityClass>();
         /// <summary>
         /// The constructor loads cities, and that load then fills the offer list for the first
         /// city; the picker only drives later loads.
@@ -61,24 +61,24 @@ namespace CrazyPoints_ForClient.OnLogin
                 List<CityClass> list = JsonConvert.DeserializeObject<List<CityClass>>(content);
                 int count = list.Count;
 
-                // lcc and the picker stay index-aligned because both are cleared and filled
+                // cities and the picker stay index-aligned because both are cleared and filled
                 // together.
-                lcc.Clear();
+                cities.Clear();
 
                 for (int i = 0; i < count; i++)
                 {
-                    CityClass l = new CityClass
+                    CityClass city = new CityClass
                     {
                         CITY = list[i].CITY.ToString()
                     };
 
-                    lcc.Add(l);
+                    cities.Add(city);
 
-                    CityPicker.Items.Add(lcc[i].CITY.ToString());
+                    CityPicker.Items.Add(cities[i].CITY.ToString());
               
                 }
 
-                // Runs only after the cities arrive, since GetOffers reads lcc[0].
+                // Runs only after the cities arrive, since GetOffers reads cities[0].
                 GetOffers();
             }
             catch (Exception ex)
@@ -91,16 +91,16 @@ namespace CrazyPoints_ForClient.OnLogin
         public async void GetOffers()
         {
 
-            List<OfferClass> lc = new List<OfferClass>();
+            List<OfferClass> offers = new List<OfferClass>();
 
             try
             {
-                // Throws on an empty city list because lcc[0] is read without a count check; the
+                // Throws on an empty city list because cities[0] is read without a count check; the
                 // catch then shows the failure.
                 int city = CityPicker.SelectedIndex < 0 ? 0 : CityPicker.SelectedIndex;
                 var postData = new Dictionary<string, string>
                 {
-                    { "CITY", lcc[city].CITY!=null?lcc[city].CITY:"" }
+                    { "CITY", cities[city].CITY!=null?cities[city].CITY:"" }
                 };
 
                 HttpClient client = new HttpClient();
@@ -114,23 +114,23 @@ namespace CrazyPoints_ForClient.OnLogin
                 List<OfferClass> list = JsonConvert.DeserializeObject<List<OfferClass>>(content);
                 int count = list.Count;
 
-                lc.Clear();
+                offers.Clear();
 
                 for (int i = 0; i < count; i++)
                 {
-                    OfferClass l = new OfferClass();
-                    l.BCAT = list[i].BCAT;
+                    OfferClass offer = new OfferClass();
+                    offer.BCAT = list[i].BCAT;
                     // Name, minimum bill and offer arrive encoded and are decoded per field; BCAT
                     // is used as received.
-                    l.BNAME = SECURITY.Decr(list[i].BNAME);
-                    l.MBA = SECURITY.Decr(list[i].MBA);
+                    offer.BNAME = security.Decr(list[i].BNAME);
+                    offer.MBA = security.Decr(list[i].MBA);
                     // With an offer of 10 and an amount of 500 this reads "Get Flat 10% off on the
                     // purchase of Billing Amount: ₹500 and above."
-                    l.OFFER = "Get Flat "+ SECURITY.Decr(list[i].OFFER) + "% off on the purchase of Billing Amount: ₹"+SECURITY.Decr(list[i].MBA) +" and above.\nGet Assured Reward Points on Purchase.";
+                    offer.OFFER = "Get Flat "+ security.Decr(list[i].OFFER) + "% off on the purchase of Billing Amount: ₹"+security.Decr(list[i].MBA) +" and above.\nGet Assured Reward Points on Purchase.";
 
-                    lc.Add(l);
+                    offers.Add(offer);
                 }
-                OffersList.ItemsSource = lc;
+                OffersList.ItemsSource = offers;
 
             }
             catch (Exception ex)
@@ -144,7 +144,7 @@ namespace CrazyPoints_ForClient.OnLogin
         //Work On Picker change
         private async void CityPicker_SelectedIndexChanged(object sender, EventArgs e)
         {
-            List<OfferClass> lc = new List<OfferClass>();
+            List<OfferClass> offers = new List<OfferClass>();
 
             try
             {
@@ -166,21 +166,21 @@ namespace CrazyPoints_ForClient.OnLogin
                 List<OfferClass> list = JsonConvert.DeserializeObject<List<OfferClass>>(content);
                 int count = list.Count;
 
-                lc.Clear();
+                offers.Clear();
 
                 for (int i = 0; i < count; i++)
                 {
-                    OfferClass l = new OfferClass();
-                    l.BCAT = list[i].BCAT;
-                    l.BNAME = SECURITY.Decr(list[i].BNAME);
-                    l.MBA = SECURITY.Decr(list[i].MBA);
-                    l.OFFER = "Get Flat " + SECURITY.Decr(list[i].OFFER) + "% off on the purchase of Billing Amount: ₹" + SECURITY.Decr(list[i].MBA) + " and above.\nGet Assured Reward Points on Purchase.";
+                    OfferClass offer = new OfferClass();
+                    offer.BCAT = list[i].BCAT;
+                    offer.BNAME = security.Decr(list[i].BNAME);
+                    offer.MBA = security.Decr(list[i].MBA);
+                    offer.OFFER = "Get Flat " + security.Decr(list[i].OFFER) + "% off on the purchase of Billing Amount: ₹" + security.Decr(list[i].MBA) + " and above.\nGet Assured Reward Points on Purchase.";
 
-                    lc.Add(l);
+                    offers.Add(offer);
                 }
                 // Replacing ItemsSource with a new list redraws all rows; a plain List raises no
                 // change events.
-                OffersList.ItemsSource = lc;
+                OffersList.ItemsSource = offers;
             }
             catch (Exception ex)
             {
