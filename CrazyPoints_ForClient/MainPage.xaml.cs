@@ -162,7 +162,7 @@ namespace CrazyPoints_ForClient
                 }
 
             }
-            catch (Exception f)
+            catch (Exception)
             {
                 //Output Response
                 await DisplayAlert("Error", "Invalid Login Credentials", "Ok");

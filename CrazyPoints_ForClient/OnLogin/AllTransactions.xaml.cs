@@ -59,15 +59,14 @@ namespace CrazyPoints_ForClient.OnLogin
                 {
                     // Every server field except TDATE comes back encoded and is decoded before
                     // display; a null field throws and aborts the whole list.
-                    string bname = security.Decr(transactions[i].BNAME.ToString());
                     MyTransactionsClass myTransactions = new MyTransactionsClass
                     {
-                        BNAME = bname,
-                        FBA = "₹" + security.Decr(transactions[i].FBA.ToString()),
-                        BNO = "B.No.: " + security.Decr(transactions[i].BNO.ToString()),
-                        AMT = "B.Amt.: ₹" + security.Decr(transactions[i].AMT.ToString()),
-                        PR = "Discount: ₹" + security.Decr(transactions[i].PR.ToString()),
-                        PC = "PE (+" + security.Decr(transactions[i].PC.ToString()) + ")",
+                        BNAME = security.Decr(transactions[i].BNAME),
+                        FBA = "₹" + security.Decr(transactions[i].FBA),
+                        BNO = "B.No.: " + security.Decr(transactions[i].BNO),
+                        AMT = "B.Amt.: ₹" + security.Decr(transactions[i].AMT),
+                        PR = "Discount: ₹" + security.Decr(transactions[i].PR),
+                        PC = "PE (+" + security.Decr(transactions[i].PC) + ")",
                         TDATE = transactions[i].TDATE.ToString(),
                     };
                     myTransactionsClasses.Add(myTransactions);
@@ -76,7 +75,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 // nothing is shown.
                 DAILY_TRANSACTION.ItemsSource = myTransactionsClasses;
             }
-            catch (Exception Ex)
+            catch (Exception)
             {
                 await DisplayAlert("Message", "Internet Issue. Fail to load Districts", "Ok");
             }

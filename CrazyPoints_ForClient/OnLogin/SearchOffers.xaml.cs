@@ -81,7 +81,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 // Runs only after the cities arrive, since GetOffers reads cities[0].
                 GetOffers();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await DisplayAlert("Message", "Internet Issue. Fail to load Cities", "Ok");
             }
@@ -133,7 +133,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 OffersList.ItemsSource = offers;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await DisplayAlert("Message", "Internet Issue. Fail to load Offers", "Ok");
             }
@@ -182,7 +182,7 @@ namespace CrazyPoints_ForClient.OnLogin
                 // change events.
                 OffersList.ItemsSource = offers;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await DisplayAlert("Message", "Internet Issue. Fail to load Offers", "Ok");
             }
